@@ -20,9 +20,8 @@ public static class Program {
 	}
 
 	// A fresh start of the program, with "Game" loaded.
-	public static void Start(bool editor = false) {
+	public static void Start() {
 		Engine.Reset();
-		Engine.editor = editor;
 		Engine.levels.Add(("Game", Game));
 		Engine.levels.Add(("Levels", Menu));
 		Engine.levels.Add(("Settings", Menu));

@@ -102,7 +102,8 @@ public class AdsManager : MonoBehaviour {
 	}
 	
 	void DisableAdMobBanner(){
-		if (useAdMobBanner){
+		if (adMobBannerEnabled){
+			bannerView.Destroy();
 			adMobBannerEnabled = false;
 		}
 	}
@@ -133,7 +134,6 @@ public class AdsManager : MonoBehaviour {
 	}
 	
 	void DisableAdMobInter(){
-		bannerView.Destroy();
 		AdMobInterEnabled = false;
 	}	
 	
@@ -300,6 +300,10 @@ public class AdsManager : MonoBehaviour {
 	void RequestInterstitial(){
 
 	    string adUnitId = InterstitialAndroidID;
+
+	    // Destroy the previous interstitial before creating a new one.
+	    if (interstitial != null)
+	        interstitial.Destroy();
 
 	    // Create an interstitial.
 	    interstitial = new InterstitialAd(adUnitId);

@@ -67,7 +67,7 @@ public class Level_Generator : MonoBehaviour {
                 {
                     // On reuse the grid is laid out around the origin, with fresh random
                     // quarter-turn rotations.
-                    kvads_insts[id][k].position = new Vector3(i * kvad_size, 0, j * kvad_size);
+                    kvads_insts[id][k].position = new Vector3(i * kvad_size, h_level, j * kvad_size);
                     kvads_insts[id][k].rotation = Quaternion.AngleAxis(90 * Random.Range(0, 4), Vector3.up);
                     k++;
                 }
@@ -170,7 +170,7 @@ public class Level_Generator : MonoBehaviour {
                 for (int i = 0; i < kvads_insts[id].Length; i++)
                     if (kvads_insts[id][i].GetInstanceID() == task_list[0].Kvad.GetInstanceID())
                     {
-                        kvads_insts[id][i].position = new Vector3(task_list[0].X * kvad_size, 0, task_list[0].Y * kvad_size);
+                        kvads_insts[id][i].position = new Vector3(task_list[0].X * kvad_size, h_level, task_list[0].Y * kvad_size);
 
                         kvads_insts[id][i].rotation = Quaternion.AngleAxis(90 * Random.Range(0, 4), Vector3.up);
 

@@ -33,15 +33,18 @@ public class PlayerControl : MonoBehaviour {
         transform.Rotate(Vector3.up, js.GetHorizontalAxis() * Time.deltaTime * 50);
         camera.Rotate(Vector3.right, -js.GetVerticalAxis() * Time.deltaTime * 50);
 
+        // Keys are read here, once a frame: a frame may run no physics step, or several.
+        if (Input.GetKeyDown(KeyCode.Space))
+            Attache();
+
+        if (Input.GetKeyUp(KeyCode.Space))
+            Detach();
 	}
 
     void FixedUpdate()
     {
-        if (Input.GetKeyDown(KeyCode.Space))
-            Attache();
-
         // Death always releases the rope.
-        if (Input.GetKeyUp(KeyCode.Space) || is_death)
+        if (is_death)
             Detach();
 
         if (is_attach)

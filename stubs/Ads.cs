@@ -70,6 +70,10 @@ namespace GoogleMobileAds.Api {
 			Console.WriteLine("[ads] AdMob interstitial shown");
 			AdClosed?.Invoke(this, EventArgs.Empty);
 		}
+
+		public void Destroy() {
+			loaded = false;
+		}
 	}
 }
 

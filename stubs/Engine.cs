@@ -17,6 +17,10 @@ namespace UnityStandIn {
 		public static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static List<Touch> touches = new List<Touch>();
 		public static bool editor, quit;
+		// The length of a frame. Physics steps stay 0.02 s, so a frame may run none, or several.
+		public static float frameTime = 0.02f;
+		public const float step = 0.02f;
+		static float unstepped;
 
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
@@ -98,8 +102,8 @@ namespace UnityStandIn {
 		}
 
 		/// <summary>
-		/// One frame of 0.02 s: Start for scripts not yet started, FixedUpdate, the physics step,
-		/// Update, LateUpdate.
+		/// One frame of frameTime: Start for scripts not yet started, FixedUpdate and the physics
+		/// step for each 0.02 s that has come, Update, LateUpdate.
 		/// </summary>
 		public static void Frame() {
 			foreach (var m in Scripts())
@@ -107,9 +111,11 @@ namespace UnityStandIn {
 					m.started = true;
 					Send(m, "Start");
 				}
-			Each("FixedUpdate");
-			foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
-				Physics.Step(body);
+			for (unstepped += frameTime; unstepped > step - 1e-6f; unstepped -= step) {
+				Each("FixedUpdate");
+				foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
+					Physics.Step(body);
+			}
 			Each("Update");
 			Each("LateUpdate");
 			down.Clear();

@@ -82,7 +82,7 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		public static float deltaTime => 0.02f;
+		public static float deltaTime => Engine.frameTime;
 	}
 
 	public class HideInInspectorAttribute : Attribute {
@@ -362,8 +362,8 @@ namespace UnityEngine {
 		/// its scripts get OnCollisionEnter.
 		/// </summary>
 		internal static void Step(Rigidbody body) {
-			body.velocity += gravity * Time.deltaTime;
-			var move = body.velocity * Time.deltaTime;
+			body.velocity += gravity * Engine.step;
+			var move = body.velocity * Engine.step;
 			RaycastHit hit;
 			if (move.magnitude > 0 && Raycast(body.transform.position, move, out hit, move.magnitude + skin)) {
 				body.transform.position = hit.point - move.normalized * skin;

@@ -1,5 +1,6 @@
 using ChartboostSDK;
 using GoogleMobileAds.Api;
+using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityStandIn;
 using Xunit;
@@ -20,10 +21,16 @@ public class AdsTests : Play {
 		Assert.True(AdsManager.Instance.AdsEnabled);
 	}
 
-	[Fact]
-	public void EditorSwitchesAdsOff() {
-		Program.Start(editor: true);
-		Assert.Contains("[ads] AdMob banner example-banner destroyed", Type("frames 1"));
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void EditorSwitchesAdsOff(bool banner) {
+		var game = Engine.levels[0].build;
+		Engine.Reset();
+		Engine.editor = true;
+		Engine.levels.Add(("Game", () => { game(); All<AdsManager>()[0].useAdMobBanner = banner; }));
+		Application.LoadLevel("Game");
+		Assert.Equal(banner, Type("frames 1").Contains("[ads] AdMob banner example-banner destroyed"));
 		Assert.False(AdsManager.Instance.AdsEnabled);
 		Assert.False(AdsManager.Instance.enabled);
 		Assert.False(Advertisement.isReady());

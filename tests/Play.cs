@@ -44,7 +44,7 @@ public abstract class Play {
 	protected static T[] All<T>() where T : UnityEngine.Object => (T[])UnityEngine.Object.FindObjectsOfType(typeof(T));
 
 	// Lands, pitches the camera down half a degree, and swings on a rope to the ground far ahead.
-	protected string Swing() => Type("frames 75", "axis Vertical -0.5", "frames 1", "axis Vertical 0", "frames 1", "press space", "frames 5");
+	protected string Swing() => Type("frames 75", "axis Vertical -0.5", "frames 1", "axis Vertical 0", "frames 1", "press space", "frames 6");
 
 	// Lets go of the swing high and fast: the body falls back faster than 300.
 	protected string Die() => Swing() + Type("frames 20", "release space", "frames 250");

@@ -20,7 +20,15 @@ public class PlayerTests : Play {
 		Assert.InRange(Shown(text, "rope")[0], 100, 200);
 		Assert.InRange((body.position + rope.forward * rope.localScale.z).y, -5, 5);
 		Assert.InRange(Shown(Type("frames 20"), "speed")[0], 299, 300.5);
-		Assert.Equal(new[] { 1f }, Shown(Type("release space", "frames 1"), "rope"));
+		Assert.Equal(new[] { 1f }, Shown(Type("release space", "frames 2"), "rope"));
+	}
+
+	[Fact]
+	public void SpaceIsTakenInFramesWithoutAPhysicsStep() {
+		UnityStandIn.Engine.frameTime = 0.01f;
+		Type("frames 150", "axis Vertical -0.5", "frames 2", "axis Vertical 0", "frames 2");
+		Assert.InRange(Shown(Type("press space", "frames 10"), "rope")[0], 100, 200);
+		Assert.Equal(new[] { 1f }, Shown(Type("release space", "frames 2"), "rope"));
 	}
 
 	[Fact]

@@ -14,14 +14,20 @@ public class WorldTests : Play {
 		Type("frames 1");
 		Assert.Equal(169, Tiles((x, y) => true));
 		Assert.Equal(169, All<LookToCamera>().Select(s => s.transform.root.position).Select(p => (Math.Round(p.x / 1000), Math.Round(p.z / 1000))).Distinct().Count(c => Math.Abs(c.Item1) <= 6 && Math.Abs(c.Item2) <= 6));
-		Type("load Levels", "frames 200");
+		Type("load Levels");
+		All<Level_Generator>()[0].h_level = 50;
+		Type("frames 200");
 		Assert.Equal(338, Tiles((x, y) => true));
 		Assert.Equal(13, Tiles((x, y) => y == 7));
 		Assert.Equal(13, Tiles((x, y) => y == -6));
-		Type("load Settings", "frames 1");
+		Assert.Equal(169, All<LookToCamera>().Count(s => s.transform.root.position.y == 50));
+		Type("load Settings");
+		All<Level_Generator>()[0].h_level = 20;
+		Type("frames 1");
 		Assert.Equal(338, Tiles((x, y) => true));
 		Assert.Equal(0, Tiles((x, y) => y == 7));
 		Assert.Equal(26, Tiles((x, y) => y == -6));
+		Assert.Equal(169, All<LookToCamera>().Count(s => s.transform.root.position.y == 20));
 	}
 
 	[Fact]
