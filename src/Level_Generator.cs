@@ -15,7 +15,7 @@ public class Level_Generator : MonoBehaviour {
 
     float interval = 0.5f;
     float task_int = 0.05f;
-    float t1, tt1;
+    float scan_time, task_time;
 
     /// <summary>
     /// Static so the tiles outlive scene reloads. It is indexed by id and created with two slots,
@@ -126,11 +126,10 @@ public class Level_Generator : MonoBehaviour {
     Transform CreateRandomKvad(int x, int y)
     {
         // stocks must not be empty. The prefab and the quarter-turn rotation are both random.
-        Transform temp = (Transform)Instantiate(
+        return (Transform)Instantiate(
             stocks[Random.Range(0, stocks.Length)],
             new Vector3(x * kvad_size, h_level, y * kvad_size),
             Quaternion.AngleAxis(90 * Random.Range(0, 4), Vector3.up));
-        return temp;
     }
 
     /// <summary>
@@ -155,13 +154,13 @@ public class Level_Generator : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-        // The queue runs every task_int seconds. t1 adds up those ticks, so a rescan comes about
-        // every interval seconds.
-        tt1 += Time.deltaTime;
-        if (tt1 > task_int)
+        // The queue runs every task_int seconds. scan_time adds up those ticks, so a rescan comes
+        // about every interval seconds.
+        task_time += Time.deltaTime;
+        if (task_time > task_int)
         {
-            t1 += tt1;
-            tt1 = 0;
+            scan_time += task_time;
+            task_time = 0;
 
             if (task_list.Count > 0)
             {
@@ -181,9 +180,9 @@ public class Level_Generator : MonoBehaviour {
         }
 
         // Rescans wait for an empty queue, so a new scan never overlaps moves still pending.
-        if (t1 > interval && task_list.Count == 0)
+        if (scan_time > interval && task_list.Count == 0)
         {
-            t1 = 0;
+            scan_time = 0;
 
             if (UpdCurXY())
             {
