@@ -99,7 +99,7 @@ public static class Program {
 		var camera = Make("Camera", player, new Vector3(0, 11.5f, 0));
 		camera.AddComponent<Camera>();
 		var hand = Make("Hand", camera, new Vector3(0.5f, 11, 0.5f));
-		hand.AddComponent<HandToRope>().rope = Make("ver", player, new Vector3(0.5f, 11, 0.5f)).transform;
+		hand.AddComponent<HandToRope>().rope = Make("rope", player, new Vector3(0.5f, 11, 0.5f)).transform;
 		control.death_trup = Make("death_trup", player, new Vector3(0, 10, 0)).transform;
 		control.death_red = Make("death_red", null, Vector3.zero).transform;
 		control.death_trup.gameObject.SetActive(false);

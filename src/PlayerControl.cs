@@ -14,7 +14,7 @@ public class PlayerControl : MonoBehaviour {
     bool is_attach = false;
     Vector3 at_pos;
     Transform camera;
-    Transform ver;
+    Transform rope;
 
     public Transform death_red,
         death_trup;
@@ -25,7 +25,7 @@ public class PlayerControl : MonoBehaviour {
         js = FindObjectOfType(typeof(DzJoystick)) as DzJoystick;
         // Child order matters: child 0 is the camera and child 1 is the rope visual.
         camera = transform.GetChild(0);
-        ver = transform.GetChild(1);
+        rope = transform.GetChild(1);
 	}
 	
 	// Update is called once per frame
@@ -53,12 +53,12 @@ public class PlayerControl : MonoBehaviour {
             // plus 20 upward.
             rigidbody.AddForce((at_pos - transform.position).normalized * 50 + Vector3.up * 20, ForceMode.VelocityChange);
             // The rope is stretched along its local z to the distance to the anchor.
-            ver.localScale = new Vector3(1, 1, (at_pos - transform.position).magnitude);
-            ver.LookAt(at_pos);
+            rope.localScale = new Vector3(1, 1, (at_pos - transform.position).magnitude);
+            rope.LookAt(at_pos);
         }
         else
         {
-            ver.localScale = new Vector3(1, 1, 1);
+            rope.localScale = new Vector3(1, 1, 1);
         }
 
         if (rigidbody.velocity.magnitude > max_speed)
