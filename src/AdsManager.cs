@@ -286,27 +286,21 @@ public class AdsManager : MonoBehaviour {
 	}
 	
 	void RequestBanner(){
-	    string adUnitId = BannerAndroidID;
-		
 	    // Create a smart banner at the bottom of the screen.
-	    bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Bottom);
-	    // Create an empty ad request.
-	    AdRequest request = createAdRequest();
-	    // Load the banner with the request.
-	    bannerView.LoadAd(request);
+	    bannerView = new BannerView(BannerAndroidID, AdSize.SmartBanner, AdPosition.Bottom);
+	    // Load the banner with an ad request.
+	    bannerView.LoadAd(createAdRequest());
 		
 	}
 	
 	void RequestInterstitial(){
-
-	    string adUnitId = InterstitialAndroidID;
 
 	    // Destroy the previous interstitial before creating a new one.
 	    if (interstitial != null)
 	        interstitial.Destroy();
 
 	    // Create an interstitial.
-	    interstitial = new InterstitialAd(adUnitId);
+	    interstitial = new InterstitialAd(InterstitialAndroidID);
 		
 		interstitial.AdClosed+= HandleInterstitialClosed;
 		
